@@ -64,7 +64,7 @@ namespace ConsoleApp1
                 }
             }
 
-            int status = mDdp343x.GetPADId(ref chipId);
+            int status = mDdp343x.GetPADId(out chipId);
 
             if (status < 0)
             {
