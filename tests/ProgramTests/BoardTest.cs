@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using CypressLibrary;
 using Xunit;
 
@@ -20,6 +21,17 @@ namespace ProgramTests
         {
             Board.Reset();
             Console.SetOut(Output);
+        }
+
+        /// <summary>
+        /// Runs the program that holds type until its standard input, given here, ends.
+        /// </summary>
+        protected static void RunProgram(Type type, string input)
+        {
+            Console.SetIn(new StringReader(input));
+            MethodInfo main = type.Assembly.EntryPoint;
+            // The end of standard input ends the program with an exception.
+            Assert.Throws<TargetInvocationException>(() => main.Invoke(null, new object[] { new string[0] }));
         }
 
         public void Dispose()

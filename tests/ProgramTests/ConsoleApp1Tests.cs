@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using CypressLibrary;
 using Xunit;
 
@@ -48,10 +45,7 @@ namespace ProgramTests
         [Fact]
         public void ProgramStartsThenAnswersEachLine()
         {
-            Console.SetIn(new StringReader("LEDON\nBRIGHTNESS 16\n"));
-            MethodInfo main = typeof(ConsoleApp1.ProjectorController).Assembly.EntryPoint;
-            // The end of standard input ends the program with an exception.
-            Assert.Throws<TargetInvocationException>(() => main.Invoke(null, new object[] { new string[0] }));
+            RunProgram(typeof(ConsoleApp1.ProjectorController), "LEDON\nBRIGHTNESS 16\n");
             Assert.Equal(new[] { "GPIO 2 write: 1", "I2C 1B write: 52 00", "I2C 1B write: 52 07", "I2C 1B write: 54 10 00 10 00 10 00" }, Board.Transfers);
             Assert.Equal(3, Output.ToString().Split("OK").Length - 1);
         }

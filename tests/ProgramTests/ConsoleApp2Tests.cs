@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using CypressLibrary;
 using Xunit;
 
@@ -60,10 +57,7 @@ namespace ProgramTests
         [Fact]
         public void ProgramStartsThenAnswersEachLine()
         {
-            Console.SetIn(new StringReader("LEDON\nBRIGHTNESSabc\n"));
-            MethodInfo main = typeof(ConsoleApp2.ProjectorController).Assembly.EntryPoint;
-            // The end of standard input ends the program with an exception.
-            Assert.Throws<TargetInvocationException>(() => main.Invoke(null, new object[] { new string[0] }));
+            RunProgram(typeof(ConsoleApp2.ProjectorController), "LEDON\nBRIGHTNESSabc\n");
             Assert.Equal(new[] { "GPIO 4 read: 1", "GPIO 2 write: 1", "GPIO 5 read: 1", "GPIO 3 write: 1" }, Board.Transfers);
             string output = Output.ToString();
             Assert.StartsWith("hello", output);
