@@ -68,9 +68,9 @@ namespace CypressLibrary
 
         internal static int Open(int deviceIndex)
         {
-            if (!Plugged || deviceIndex != 0)
+            if (deviceIndex != 0)
                 return -(int)Cypress.CY_RETURN_STATUS.CY_ERROR_DEVICE_NOT_FOUND;
-            return 0;
+            return Reach(null);
         }
 
         internal static int Reach(byte? i2cAddress)
