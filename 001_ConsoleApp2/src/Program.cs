@@ -41,6 +41,7 @@ namespace ConsoleApp2
             result = mDdp442x.GetVx1Lock(ref status);
             if (result < 0)
             {
+                mCypressI2c.Close();
                 return false;
             }
             result = mCypressI2c.Close();
@@ -93,6 +94,7 @@ namespace ConsoleApp2
             if (result < 0)
             {
                 Console.WriteLine("Communication FAIL!!!");
+                mCypressGpio.Close();
                 return;
             }
             // Polls at most 30 times with 1000 ms between reads, so it waits about 30 s at most.
@@ -104,6 +106,7 @@ namespace ConsoleApp2
                 if (result < 0)
                 {
                     Console.WriteLine("Communication FAIL!!!");
+                    mCypressGpio.Close();
                     return;
                 }
                 // This sleep also runs after the ready read succeeds, so every call takes at least
@@ -130,7 +133,9 @@ namespace ConsoleApp2
         {
             isI2CBusy = true;
             mDdp442x.ClearLog();
-            int result = mDdp442x.GetI2CBusy(ref isI2CBusy);
+            int result = mCypressGpio.Open(0);
+            result = mDdp442x.GetI2CBusy(ref isI2CBusy);
+            mCypressGpio.Close();
             // Startup powers the projector on right after the busy read.
             ProjectorOn(true);
         }
@@ -150,6 +155,7 @@ namespace ConsoleApp2
             if (result < 0)
             {
                 Console.WriteLine(mDdp442x.GetLog());
+                mCypressGpio.Close();
                 return;
             }
 
@@ -181,6 +187,7 @@ namespace ConsoleApp2
             if (result < 0)
             {
                 Console.WriteLine("Communication FAIL!!!");
+                mCypressGpio.Close();
                 return;
             }
 
@@ -226,12 +233,14 @@ namespace ConsoleApp2
             if (result < 0)
             {
                 Console.WriteLine("I2C Communication FAIL!!!");
+                return;
             }
 
             result = mDdp442x.SetLEDDAC(level);
             if (result < 0)
             {
                 Console.WriteLine(mDdp442x.GetLog());
+                mCypressI2c.Close();
                 return;
             }
 
@@ -258,6 +267,8 @@ namespace ConsoleApp2
             {
                 
                 string rx = Console.In.ReadLine();
+                if (rx == null)
+                    return;
                 Console.WriteLine("RX: " + rx);
 
                 switch (rx)

@@ -328,9 +328,12 @@ namespace Ddp343xLibrary
             }
             InitLog(CommandType.READ, CommandId.READ_EXTERNAL_PAD_DATA, cSlaveAddress7bit); //forlog
             cmdBuf[0] = (byte)CommandId.READ_EXTERNAL_PAD_DATA;
-            // This write's result is overwritten by the read below, so a failure here is caught
-            // only if the read also fails.
             result = mCpressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true); //fill command addess
+            if (result < 0)
+            {
+                mLogString += " (Fail)";
+                return result;
+            }
             result = mCpressI2c.Read(cSlaveAddress7bit, ref recvBuf, length);
             if (result < 0)
             {

@@ -25,6 +25,8 @@ namespace ConsoleApp1
 
                 // Each input line is one command, matched exactly and case-sensitively.
                 string line = System.Console.In.ReadLine();
+                if (line == null)
+                    return;
                 System.Console.WriteLine("RX: " + line);
                 switch (line)
                 {
@@ -50,7 +52,12 @@ namespace ConsoleApp1
                                 // The text after the 10-character "BRIGHTNESS" prefix is parsed as
                                 // the intensity. For example, "BRIGHTNESS 50" gives 50, because
                                 // leading spaces are accepted.
-                                int intensity = Convert.ToInt32(line.Substring(10));
+                                int intensity;
+                                if (!int.TryParse(line.Substring(10), out intensity))
+                                {
+                                    System.Console.WriteLine("Invalid brightness value");
+                                    break;
+                                }
                                 System.Console.WriteLine(intensity);
                                 controller.SetLEDIntensity(intensity);
                                 

@@ -111,6 +111,7 @@ namespace ConsoleApp1
 
             if (ret < 0) {
                 System.Console.WriteLine("open I2C erro");
+                return;
             }
 
             // The same on/off state goes to all three LED channels.
@@ -121,6 +122,7 @@ namespace ConsoleApp1
             }
 
             
+            ret = mCypressI2c.Close();
         }
 
         //blocking!
@@ -152,6 +154,7 @@ namespace ConsoleApp1
             if (ret < 0)
             {
                 System.Console.WriteLine("GPIO SetProjector ON FAIL!!!\n" + errorState(ret));
+                mCypressGpio.Close();
                 return;
             }
 
@@ -174,6 +177,7 @@ namespace ConsoleApp1
 
             if (ret < 0) {
                 System.Console.WriteLine("open port fail");
+                return;
             }
 
             // One current value is applied to all three LED channels alike.

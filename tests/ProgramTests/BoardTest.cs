@@ -30,8 +30,7 @@ namespace ProgramTests
         {
             Console.SetIn(new StringReader(input));
             MethodInfo main = type.Assembly.EntryPoint;
-            // The end of standard input ends the program with an exception.
-            Assert.Throws<TargetInvocationException>(() => main.Invoke(null, new object[] { new string[0] }));
+            main.Invoke(null, new object[] { new string[0] });
         }
 
         public void Dispose()

@@ -45,9 +45,10 @@ namespace ProgramTests
         [Fact]
         public void ProgramStartsThenAnswersEachLine()
         {
-            RunProgram(typeof(ConsoleApp1.ProjectorController), "LEDON\nBRIGHTNESS 16\n");
+            RunProgram(typeof(ConsoleApp1.ProjectorController), "LEDON\nBRIGHTNESS 16\nBRIGHTNESSabc\n");
             Assert.Equal(new[] { "GPIO 2 write: 1", "I2C 1B write: 52 00", "I2C 1B write: 52 07", "I2C 1B write: 54 10 00 10 00 10 00" }, Board.Transfers);
-            Assert.Equal(3, Output.ToString().Split("OK").Length - 1);
+            Assert.Contains("Invalid brightness value", Output.ToString());
+            Assert.Equal(4, Output.ToString().Split("OK").Length - 1);
         }
     }
 }
