@@ -82,15 +82,15 @@ namespace Ddp343xLibrary
 
         private string mLogString;
 
-        private CypressI2c mCpressI2c;
-        private CypressGpio mCpressGpio;
-        private CypressSpi mCpressSpi;
+        private CypressI2c mCypressI2c;
+        private CypressGpio mCypressGpio;
+        private CypressSpi mCypressSpi;
 
         public Ddp343x(CypressI2c cypressI2c, CypressSpi cypressSpi, CypressGpio cypressGpio)
         {
-            mCpressI2c = cypressI2c;
-            mCpressSpi = cypressSpi;
-            mCpressGpio = cypressGpio;
+            mCypressI2c = cypressI2c;
+            mCypressSpi = cypressSpi;
+            mCypressGpio = cypressGpio;
         }
 
         /// <summary>
@@ -138,9 +138,9 @@ namespace Ddp343xLibrary
         {
             int result;
             if (rnw > 0)
-                result = mCpressI2c.Read(slaveAddress, ref buf, len);
+                result = mCypressI2c.Read(slaveAddress, ref buf, len);
             else
-                result = mCpressI2c.Write(slaveAddress, buf, len,true);
+                result = mCypressI2c.Write(slaveAddress, buf, len,true);
             if (result < 0)
             {
                 return result;
@@ -181,7 +181,7 @@ namespace Ddp343xLibrary
 			}
             sendBuf[0] = (byte)CommandId.WRITE_LED_ENABLE;
             sendBuf[1] = (byte)value;
-            result = this.mCpressI2c.Write(cSlaveAddress7bit, sendBuf, 2,true);
+            result = this.mCypressI2c.Write(cSlaveAddress7bit, sendBuf, 2,true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -205,13 +205,13 @@ namespace Ddp343xLibrary
             cmdBuf[0] = (byte)CommandId.READ_LED_ENABLE;
             // Reads are two transactions: write the command ID, then read the reply. A failure in
             // the first returns before the read is tried.
-            result = mCpressI2c.Write(cSlaveAddress7bit, cmdBuf, writeLen, true);
+            result = mCypressI2c.Write(cSlaveAddress7bit, cmdBuf, writeLen, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
                 return result;
             }
-            result = mCpressI2c.Read(cSlaveAddress7bit, ref recvBuf, readLen);
+            result = mCypressI2c.Read(cSlaveAddress7bit, ref recvBuf, readLen);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -261,7 +261,7 @@ namespace Ddp343xLibrary
             sendBuf[4] = (byte)((currentGreen >> 8) & 0xFF);
             sendBuf[5] = (byte)(currentBlue & 0xFF);
             sendBuf[6] = (byte)((currentBlue >> 8) & 0xFF);
-            int result = mCpressI2c.Write(cSlaveAddress7bit, sendBuf, sendLength, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, sendBuf, sendLength, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -279,14 +279,14 @@ namespace Ddp343xLibrary
             InitLog(CommandType.READ, CommandId.READ_LED_CURRENT, cSlaveAddress7bit);
             outCurrentRed = outCurrentGreen = outCurrentBlue = 0;
             cmdBuf[0] = (byte)CommandId.READ_LED_CURRENT;
-            int result = mCpressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
                 return result;
             }
 
-            result = mCpressI2c.Read(cSlaveAddress7bit, ref recvBuf, recvLength);
+            result = mCypressI2c.Read(cSlaveAddress7bit, ref recvBuf, recvLength);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -320,7 +320,7 @@ namespace Ddp343xLibrary
             sendBuf[3] = 0x00;
             sendBuf[4] = (byte)length;
             sendBuf[5] = 0x01;
-            result = mCpressI2c.Write(cSlaveAddress7bit, sendBuf, sendLength, true);
+            result = mCypressI2c.Write(cSlaveAddress7bit, sendBuf, sendLength, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -328,13 +328,13 @@ namespace Ddp343xLibrary
             }
             InitLog(CommandType.READ, CommandId.READ_EXTERNAL_PAD_DATA, cSlaveAddress7bit); //forlog
             cmdBuf[0] = (byte)CommandId.READ_EXTERNAL_PAD_DATA;
-            result = mCpressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true); //fill command addess
+            result = mCypressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true); //fill command addess
             if (result < 0)
             {
                 mLogString += " (Fail)";
                 return result;
             }
-            result = mCpressI2c.Read(cSlaveAddress7bit, ref recvBuf, length);
+            result = mCypressI2c.Read(cSlaveAddress7bit, ref recvBuf, length);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -355,14 +355,14 @@ namespace Ddp343xLibrary
             InitLog(CommandType.READ, CommandId.READ_FB_VER, cSlaveAddress7bit);
             outFbVer = "";
             cmdBuf[0] = (byte)CommandId.READ_FB_VER;
-            int result = mCpressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
                 return result;
             }
 
-            result = mCpressI2c.Read(cSlaveAddress7bit, ref recvBuf, recvLength);
+            result = mCypressI2c.Read(cSlaveAddress7bit, ref recvBuf, recvLength);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -382,13 +382,13 @@ namespace Ddp343xLibrary
             InitLog(CommandType.READ, CommandId.READ_TEMPERATRUE, cSlaveAddress7bit);
             outTemperature = 0;
             cmdBuf[0] = (byte)CommandId.READ_TEMPERATRUE;
-            int result = mCpressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
                 return result;
             }
-            result = mCpressI2c.Read(cSlaveAddress7bit, ref recvBuf, recvLength);
+            result = mCypressI2c.Read(cSlaveAddress7bit, ref recvBuf, recvLength);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -408,13 +408,13 @@ namespace Ddp343xLibrary
             InitLog(CommandType.READ, CommandId.READ_PROJCETOR_FLIP, cSlaveAddress7bit);
             ProjectorFlip = 0x00;
             cmdBuf[0] = (byte)CommandId.READ_PROJCETOR_FLIP;
-            int result = mCpressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
                 return result;
             }
-            result = mCpressI2c.Read(cSlaveAddress7bit, ref recvBuf, 1);
+            result = mCypressI2c.Read(cSlaveAddress7bit, ref recvBuf, 1);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -431,7 +431,7 @@ namespace Ddp343xLibrary
             InitLog(CommandType.WRITE, CommandId.WRITE_PROJCETOR_FLIP, cSlaveAddress7bit);
             sendBuf[0] = (byte)CommandId.WRITE_PROJCETOR_FLIP;
             sendBuf[1] = ProjectorFlip;
-            int result = mCpressI2c.Write(cSlaveAddress7bit, sendBuf, 2, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, sendBuf, 2, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -447,7 +447,7 @@ namespace Ddp343xLibrary
             InitLog(CommandType.WRITE, CommandId.WRITE_INPUT_SOURCE, cSlaveAddress7bit);
             sendBuf[0] = (byte)CommandId.WRITE_INPUT_SOURCE;
             sendBuf[1] = Select;
-            int result = mCpressI2c.Write(cSlaveAddress7bit, sendBuf, 2, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, sendBuf, 2, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -491,7 +491,7 @@ namespace Ddp343xLibrary
                 sendBuf[6] = 0x00;
             }
 
-            int result = mCpressI2c.Write(cSlaveAddress7bit, sendBuf, 7, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, sendBuf, 7, true);
 
             if (result < 0)
             {
@@ -518,7 +518,7 @@ namespace Ddp343xLibrary
                 sendBuf[0] = (Byte)CommandId.WRITE_PWR;
                 if (sel == 1) sendBuf[1] = 0x03;else sendBuf[1] = 0x00;
 
-                result = mCpressI2c.Write(newLightSensorSlaveAddress7bit, sendBuf, 2, true);
+                result = mCypressI2c.Write(newLightSensorSlaveAddress7bit, sendBuf, 2, true);
                 if (result < 0)
                 {
                     mLogString += " (Fail)";
@@ -534,7 +534,7 @@ namespace Ddp343xLibrary
                 sendBuf[0] = (Byte)CommandId.WRITE_PWR;
                 if (sel == 1) sendBuf[1] = 0x03;else sendBuf[1] = 0x00;
 
-                result = mCpressI2c.Write(aSlaveAddress7bit, sendBuf, 2, true);
+                result = mCypressI2c.Write(aSlaveAddress7bit, sendBuf, 2, true);
                 if (result < 0)
                 {
                     mLogString += " (Fail)";
@@ -562,13 +562,13 @@ namespace Ddp343xLibrary
                 InitLog(CommandType.READ, CommandId.READ_UVA_DATA, newLightSensorSlaveAddress7bit);
                 // 0xA0 | 0x14 = 0xB4, the register read with the command bit set.
                 cmdBuf[0] = (Byte)((byte)CommandId.COMMAND_REGISTER | (byte)CommandId.READ_UVA_DATA);
-                result = mCpressI2c.Write(newLightSensorSlaveAddress7bit, cmdBuf, 1, true);
+                result = mCypressI2c.Write(newLightSensorSlaveAddress7bit, cmdBuf, 1, true);
                 if (result < 0)
                 {
                     mLogString += " (Fail)";
                     return result;
                 }
-                result = mCpressI2c.Read(newLightSensorSlaveAddress7bit, ref recvBuf, 2);
+                result = mCypressI2c.Read(newLightSensorSlaveAddress7bit, ref recvBuf, 2);
                 if (result < 0)
                 {
                     mLogString += " (Fail)";
@@ -579,13 +579,13 @@ namespace Ddp343xLibrary
             {
                 InitLog(CommandType.READ, CommandId.READ_LIGHT, aSlaveAddress7bit);
                 cmdBuf[0] = (Byte)CommandId.READ_LIGHT;
-                result = mCpressI2c.Write(aSlaveAddress7bit, cmdBuf, 1, true);
+                result = mCypressI2c.Write(aSlaveAddress7bit, cmdBuf, 1, true);
                 if (result < 0)
                 {
                     mLogString += " (Fail)";
                     return result;
                 }
-                result = mCpressI2c.Read(aSlaveAddress7bit, ref recvBuf, 2);
+                result = mCypressI2c.Read(aSlaveAddress7bit, ref recvBuf, 2);
                 if (result < 0)
                 {
                     mLogString += " (Fail)";
@@ -647,7 +647,7 @@ namespace Ddp343xLibrary
             // GPIO 2 drives projector power: 1 enables it and 0 disables it.
             byte portNum = 0x02;
             byte data = (byte)(ProjectorEnable ? 0x01 : 0x00); 
-            result = mCpressGpio.Write(portNum, data);
+            result = mCypressGpio.Write(portNum, data);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -664,7 +664,7 @@ namespace Ddp343xLibrary
         {
             int result;
             byte portNum = 0x06;
-            result = mCpressGpio.Read(portNum, ref Value);
+            result = mCypressGpio.Read(portNum, ref Value);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -677,7 +677,7 @@ namespace Ddp343xLibrary
         {
             int result;
             byte portNum = 0x07;
-            result = mCpressGpio.Read(portNum, ref Value);
+            result = mCypressGpio.Read(portNum, ref Value);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -690,7 +690,7 @@ namespace Ddp343xLibrary
         {
             int result;
             byte portNum = 0x0F;
-            result = mCpressGpio.Read(portNum, ref Value);
+            result = mCypressGpio.Read(portNum, ref Value);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -701,15 +701,15 @@ namespace Ddp343xLibrary
 
         private int FlashWaitIdle()
         {
-            const int lengh_cmd = 1, lengh_buf = 1;
-            Byte[] sendBuf = new Byte[lengh_cmd + lengh_buf];
-            Byte[] recvBuf = new Byte[lengh_cmd + lengh_buf];
+            const int length_cmd = 1, length_buf = 1;
+            Byte[] sendBuf = new Byte[length_cmd + length_buf];
+            Byte[] recvBuf = new Byte[length_cmd + length_buf];
 
             int result;
             do {
 
                 sendBuf[0] = (byte)Flash_CommandCode.READ_STATUS1;
-                result = this.mCpressSpi.ReadWrite(ref recvBuf, sendBuf, (lengh_cmd + lengh_buf));
+                result = this.mCypressSpi.ReadWrite(ref recvBuf, sendBuf, (length_cmd + length_buf));
                 if (result < 0)
                 {
                     mLogString += " (Read Status1 Register Fail)\r\n";
@@ -727,12 +727,12 @@ namespace Ddp343xLibrary
         private int FlashBlockRead(UInt32 address, UInt32 len, ref byte[] Buf)
         {
             const int max_page_size = 256; 
-            int lengh_cmd = 4;
+            int length_cmd = 4;
 
             int page_size = max_page_size;
-            int lengh_buf = page_size;
-            Byte[] sendBuf = new Byte[lengh_cmd + lengh_buf];
-            Byte[] recvBuf = new Byte[lengh_cmd + lengh_buf];
+            int length_buf = page_size;
+            Byte[] sendBuf = new Byte[length_cmd + length_buf];
+            Byte[] recvBuf = new Byte[length_cmd + length_buf];
             UInt32 address_base = address;
 
             int result;
@@ -745,19 +745,19 @@ namespace Ddp343xLibrary
                 sendBuf[3] = (byte)(address & 0xFF);
                 // The full-duplex transfer returns 4 bytes during the command phase, so the data
                 // starts at recvBuf[4].
-                lengh_cmd = 4;
+                length_cmd = 4;
                 if (len > max_page_size)
-                    lengh_buf = max_page_size;
+                    length_buf = max_page_size;
                 else
-                    lengh_buf = (int)len;
-                result = this.mCpressSpi.ReadWrite(ref recvBuf, sendBuf, (lengh_cmd + lengh_buf));
+                    length_buf = (int)len;
+                result = this.mCypressSpi.ReadWrite(ref recvBuf, sendBuf, (length_cmd + length_buf));
                 if (result < 0)
                 {
                     mLogString += " (Flash Page Program Fail)\r\n";
                     return result;
                 }
-                for (int i = 0; i < lengh_buf; i++)
-                    Buf[address - address_base + i] = recvBuf[lengh_cmd + i];
+                for (int i = 0; i < length_buf; i++)
+                    Buf[address - address_base + i] = recvBuf[length_cmd + i];
 
                 //Wait Device Finished
                 mLogString += "Check Status ...\r\n";

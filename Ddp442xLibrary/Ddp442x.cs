@@ -40,14 +40,14 @@ namespace Ddp442xLibrary
 
         private string mLogString;
 
-        private CypressI2c mCpressI2c;
-        private CypressGpio mCpressGpio;
+        private CypressI2c mCypressI2c;
+        private CypressGpio mCypressGpio;
 
         // The SPI bridge is taken as Ddp343x takes it; nothing here uses it.
         public Ddp442x(CypressI2c cypressI2c, CypressSpi cypressSpi, CypressGpio cypressGpio)
         {
-            mCpressI2c = cypressI2c;
-            mCpressGpio = cypressGpio;
+            mCypressI2c = cypressI2c;
+            mCypressGpio = cypressGpio;
         }
 
         private void InitLog(CommandType type, CommandId id, byte SlaveAddress)
@@ -104,7 +104,7 @@ namespace Ddp442xLibrary
             // The level goes little-endian as 16 bits. For example, 500 sends F4 01.
             sendBuf[1] = (byte)(level & 0xFF);
             sendBuf[2] = (byte)((level >> 8) & 0xFF);
-            int result = mCpressI2c.Write(cSlaveAddress7bit, sendBuf, sendLength, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, sendBuf, sendLength, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -120,13 +120,13 @@ namespace Ddp442xLibrary
             Byte[] recvBuf = new Byte[1];
             InitLog(CommandType.READ, CommandId.READ_VX1_LOCK, cSlaveAddress7bit);
             cmdBuf[0] = (byte)CommandId.READ_VX1_LOCK;
-            int result = mCpressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
+            int result = mCypressI2c.Write(cSlaveAddress7bit, cmdBuf, 1, true);
             if (result < 0)
             {
                 mLogString += " (Fail)";
                 return result;
             }
-            result = mCpressI2c.Read(cSlaveAddress7bit, ref recvBuf, 1);
+            result = mCypressI2c.Read(cSlaveAddress7bit, ref recvBuf, 1);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -140,7 +140,7 @@ namespace Ddp442xLibrary
         public int SetProjectorOnOff(bool ProjectorEnable)
         {
             byte data = (byte)(ProjectorEnable ? 0x01 : 0x00);
-            int result = mCpressGpio.Write(cProjectorOnOffPin, data);
+            int result = mCypressGpio.Write(cProjectorOnOffPin, data);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -152,7 +152,7 @@ namespace Ddp442xLibrary
         public int SetLedOnOff(bool LedEnable)
         {
             byte data = (byte)(LedEnable ? 0x01 : 0x00);
-            int result = mCpressGpio.Write(cLedOnOffPin, data);
+            int result = mCypressGpio.Write(cLedOnOffPin, data);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -167,7 +167,7 @@ namespace Ddp442xLibrary
         public int GetI2CBusy(ref bool Busy)
         {
             byte value = 0;
-            int result = mCpressGpio.Read(cI2CBusyPin, ref value);
+            int result = mCypressGpio.Read(cI2CBusyPin, ref value);
             if (result < 0)
             {
                 mLogString += " (Fail)";
@@ -180,7 +180,7 @@ namespace Ddp442xLibrary
         public int GetAsicReady(ref bool Ready)
         {
             byte value = 0;
-            int result = mCpressGpio.Read(cAsicReadyPin, ref value);
+            int result = mCypressGpio.Read(cAsicReadyPin, ref value);
             if (result < 0)
             {
                 mLogString += " (Fail)";
