@@ -1,6 +1,4 @@
 using System;
-
-using System;
 using Ddp343xLibrary;
 
 

@@ -128,12 +128,7 @@ namespace ConsoleApp1
         //blocking!
         public void ProjectorOn(bool enabled)
         {
-            bool OnOff = enabled;
             int ret;
-            byte data1 = 0;
-            byte data2 = 0;
-            byte data3 = 0;
-            byte data4 = 0;
 
             mDdp343x.ClearLog();
 
@@ -149,7 +144,7 @@ namespace ConsoleApp1
             // the command plus the fixed wait below. It is always at least 600 ms.
             DateTime currentTime = System.DateTime.Now;
 
-            ret = mDdp343x.SetProjectorOnOff(OnOff);
+            ret = mDdp343x.SetProjectorOnOff(enabled);
 
             if (ret < 0)
             {

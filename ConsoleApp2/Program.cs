@@ -73,12 +73,9 @@ namespace ConsoleApp2
         /// </summary>
         public void ProjectorOn(bool isEnabled)
         {
-            bool wantedValue = isEnabled;
             bool actualValue = false;
             int result;
             int i = 0;
-            int boot_time = 0;
-            int reboot = 0;
 
             mDdp442x.ClearLog();
 
@@ -90,7 +87,7 @@ namespace ConsoleApp2
                 Console.WriteLine("GPIO Communication FAIL!!!");
                 return;
             }
-            result = mDdp442x.SetProjectorOnOff(wantedValue);
+            result = mDdp442x.SetProjectorOnOff(isEnabled);
             if (result < 0)
             {
                 Console.WriteLine("Communication FAIL!!!");

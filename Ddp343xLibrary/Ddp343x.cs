@@ -318,7 +318,7 @@ namespace Ddp343xLibrary
             sendBuf[1] = 0x00;
             sendBuf[2] = 0x00;
             sendBuf[3] = 0x00;
-            sendBuf[4] = (byte)length;
+            sendBuf[4] = length;
             sendBuf[5] = 0x01;
             result = mCypressI2c.Write(cSlaveAddress7bit, sendBuf, sendLength, true);
             if (result < 0)
@@ -614,8 +614,6 @@ namespace Ddp343xLibrary
 	/// </summary>
 	public int GetLight(out int outLight, out int Type)
         {
-            Byte[] cmdBuf = new Byte[1];
-            Byte[] recvBuf = new Byte[2];
             Type = 2;
             outLight = 0;
             
@@ -729,8 +727,7 @@ namespace Ddp343xLibrary
             const int max_page_size = 256; 
             int length_cmd = 4;
 
-            int page_size = max_page_size;
-            int length_buf = page_size;
+            int length_buf = max_page_size;
             Byte[] sendBuf = new Byte[length_cmd + length_buf];
             Byte[] recvBuf = new Byte[length_cmd + length_buf];
             UInt32 address_base = address;
@@ -769,7 +766,7 @@ namespace Ddp343xLibrary
                 }
                 address += max_page_size;
                 if (len > max_page_size)
-                    len = (UInt32)(len - max_page_size);
+                    len = len - max_page_size;
                 else
 					len = 0;
             }
