@@ -5,16 +5,16 @@ using System.Threading;
 
 namespace ConsoleApp2
 {
-    /// <summary>
-    /// Starts out true, so brightness changes are refused until checkI2CBusy has read the flag back
-    /// as false from the board.
-    /// </summary>
     public class ProjectorController
     {
         private CypressI2c mCypressI2c;
         private CypressSpi mCypressSpi;
         private CypressGpio mCypressGpio;
         private Ddp442x mDdp442x;
+        /// <summary>
+        /// Starts out true, so brightness changes are refused until checkI2CBusy has read the flag back
+        /// as false from the board.
+        /// </summary>
         private bool isI2CBusy;
 
 

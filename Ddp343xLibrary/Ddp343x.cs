@@ -159,7 +159,6 @@ namespace Ddp343xLibrary
             // so logging works before ClearLog is called.
             mLogString = "";
         }
-        /////////////////// now transformation functions /////////////
         public int SetLedOnOff(bool LedEnableRed, bool LedEnableGreen, bool LedEnableBlue)
         {
             Byte[] sendBuf = new byte[2];
@@ -609,7 +608,7 @@ namespace Ddp343xLibrary
         }
 
 	/// <summary>
-	/// Tries the 0x29 sensor first. Only an error of -17 falls back to the 0x39 sensor. Type
+	/// Tries the 0x29 sensor first. Only a NAK error falls back to the 0x39 sensor. Type
 	/// reports which sensor answered: 0 or 1, or 2 when it returns with an error.
 	/// </summary>
 	public int GetLight(out int outLight, out int Type)
@@ -619,7 +618,7 @@ namespace Ddp343xLibrary
             
             int result = GetLight(out outLight, 0);
             // Any other negative result is returned without trying the second sensor.
-            if (-result == 17)
+            if (-result == (int)Cypress.CY_RETURN_STATUS.CY_ERROR_I2C_NAK_ERROR)
             {
                 result = GetLight(out outLight, 1);
                 if (result < 0)
